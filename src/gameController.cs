@@ -366,6 +366,7 @@ public class gameController : MonoBehaviour
 		Camera.main.gameObject.SendMessage("fadeIn");
 		// The intro camera is turned off here so the main camera takes over for the race.
 		theCam.gameObject.active = false;
+		theCamScript.setCamType(0);
 	}
 
 	private void showGo ()

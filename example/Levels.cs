@@ -1,0 +1,229 @@
+// Plays the engine's part that the stand-in doesn't: builds the levels and prefabs of
+// shared/levels.md in code, with only the objects and fields the scripts use. Art is a blank
+// placeholder with a name.
+using System;
+using UnityEngine;
+
+public static class Levels
+{
+    public static readonly string[] Names = { "menuJump", "oldfactory", "sandstormyroad", "forestroad_day", "oldfactory_night", "sandstormyroad_night", "forestroad_night", "foresthill_day" };
+    public const float TrackRadius = 50f;
+    public const int TrackNodes = 8;
+
+    public static void Register()
+    {
+        Engine.AddLevel(Names[0], MenuJump);
+        for (int i = 1; i < Names.Length; i++)
+        {
+            bool night = Names[i].EndsWith("_night");
+            Engine.AddLevel(Names[i], () => Race(night));
+        }
+        for (int i = 1; i <= 7; i++)
+        {
+            int n = i;
+            Engine.AddPrefab("cars/car_" + n, () => Car(n));
+        }
+        foreach (string p in new[] { "fire", "oldfactory", "sandstormy", "forestroad", "night" })
+            Engine.AddPrefab("particles/" + p, () => { GameObject go = new GameObject(p); go.AddComponent<ParticleEmitter>(); return go; });
+        Engine.AddPrefab("music/track1", () => Music("track1"));
+        Engine.AddPrefab("mapBlobs/blob_opponent", () => { GameObject go = new GameObject("blob_opponent"); go.AddComponent<radarFollow>(); return go; });
+    }
+
+    static T Art<T>(string name) where T : UnityEngine.Object, new() { return new T { name = name }; }
+
+    static GameObject Child(GameObject parent, string name, float x = 0, float y = 0, float z = 0)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent == null ? null : parent.transform;
+        go.transform.localPosition = new Vector3(x, y, z);
+        return go;
+    }
+
+    static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
+
+    static BoxCollider Box(GameObject go, Vector3 size, bool trigger)
+    {
+        BoxCollider box = Add<BoxCollider>(go);
+        box.size = size;
+        box.isTrigger = trigger;
+        return box;
+    }
+
+    static GameObject Music(string name)
+    {
+        GameObject go = new GameObject(name);
+        Add<AudioSource>(go);
+        Add<musicVol>(go);
+        return go;
+    }
+
+    static GameObject Sound(string name)
+    {
+        GameObject go = new GameObject(name);
+        Add<AudioSource>(go);
+        Add<soundVol>(go);
+        return go;
+    }
+
+    static mudMenu Menu(GameObject go)
+    {
+        mudMenu menu = Add<mudMenu>(go);
+        menu.gSkin = Art<GUISkin>("menuSkin");
+        menu.menuMoveSound = Sound("menuMoveSound");
+        menu.menuHitSound = Sound("menuHitSound");
+        return menu;
+    }
+
+    static void MenuJump()
+    {
+        mudMenu menu = Menu(new GameObject("mudMenu"));
+        GameObject music = Music("menuMusic");
+
+        GameObject main = new GameObject("mainMenu");
+        mainMenuController mainC = Add<mainMenuController>(main);
+        mainC.menuBase = menu;
+        mainC.credits = Child(main, "credits");
+        mainC.controls = Child(main, "controls");
+        mainC.parrotLogo = Art<Texture2D>("parrotLogo");
+        mainC.musicGO = music;
+
+        GameObject cars = new GameObject("carSelect");
+        carSelectMenuController carC = Add<carSelectMenuController>(cars);
+        carC.menuBase = menu;
+        carC.basePlace = Child(cars, "basePlace", 0, 0, 10);
+        carC.lockedGraphic = Art<Texture2D>("lockedGraphic");
+        carC.gSkin = Art<GUISkin>("menuSkin");
+
+        GameObject loader = new GameObject("sceneLoader");
+        sceneLoader load = Add<sceneLoader>(loader);
+        load.progressText = Add<GUIText>(Child(loader, "progressText"));
+        load.loadingScreen = Child(loader, "loadingScreen");
+
+        GameObject tracks = new GameObject("trackSelect");
+        trackSelectMenuController trackC = Add<trackSelectMenuController>(tracks);
+        trackC.menuBase = menu;
+        trackC.levelLoader = load;
+        trackC.lockedGraphic = Art<Texture2D>("lockedGraphic");
+        GameObject[] t = new GameObject[7];
+        for (int i = 0; i < 7; i++) t[i] = Child(tracks, "track" + (i + 1));
+        trackC.track1 = t[0]; trackC.track2 = t[1]; trackC.track3 = t[2]; trackC.track4 = t[3];
+        trackC.track5 = t[4]; trackC.track6 = t[5]; trackC.track7 = t[6];
+        trackC.comingSoon = Child(tracks, "comingSoon");
+        trackC.goldCup = Art<Texture>("goldCup");
+        trackC.silverCup = Art<Texture>("silverCup");
+        trackC.bronzeCup = Art<Texture>("bronzeCup");
+
+        megaMenu mega = Add<megaMenu>(new GameObject("megaMenu"));
+        mega.splashScreen = new GameObject("splashScreen");
+        mega.menus = new[] { main, cars, tracks };
+        mega.startMenu = 0;
+        mega.menuControls = Art<Texture>("menuControls");
+        mega.mudMenuControl = menu;
+        cars.SetActiveRecursively(false);
+        tracks.SetActiveRecursively(false);
+    }
+
+    // Where node i of the round track lies: the loop runs anticlockwise seen from above, from the
+    // start line at the south of the circle.
+    public static Vector3 NodePosition(float i)
+    {
+        float a = (i + 0.5f) * 2f * (float)Math.PI / TrackNodes;
+        return new Vector3(TrackRadius * (float)Math.Sin(a), 0, -TrackRadius * (float)Math.Cos(a));
+    }
+
+    static void Race(bool night)
+    {
+        GameObject ground = new GameObject("ground");
+        ground.layer = 8;
+        Box(ground, new Vector3(400, 1, 400), false).center = new Vector3(0, -0.5f, 0);
+        GameObject nodes = new GameObject("waypoints");
+        for (int i = 0; i < TrackNodes; i++) Child(nodes, "node" + i).transform.position = NodePosition(i);
+        GameObject line = Child(null, "startLineTrigger", 0, 1, -TrackRadius);
+        Box(line, new Vector3(2, 6, 40), true);
+        for (int i = 0; i < 6; i++)
+            Child(null, "start" + (i + 1), -12, 0, -TrackRadius + (i - 2.5f) * 4f).transform.rotation = Quaternion.Euler(0, 90, 0);
+        GameObject reset = Child(null, "resetCube", 0, -30, 0);
+        Box(reset, new Vector3(2000, 10, 2000), false);
+        Add<Renderer>(reset);
+        Add<resetCube>(reset);
+        Add<Skidmarks>(new GameObject("Skidmarks"));
+        GameObject radar = new GameObject("radar");
+        radar.tag = "radar_parent";
+        Add<radarFollow>(radar);
+        Add<setGravity>(new GameObject("gravity")).gravityValue = new Vector3(0, -9.81f, 0);
+        Add<setActiveStateDefault>(new GameObject("dayProps")).activeStateAtLoad = !night;
+        GameObject toggle = Child(null, "toggleSign", NodePosition(2).x, 1, NodePosition(2).z);
+        Add<Renderer>(toggle);
+        Box(toggle, new Vector3(20, 4, 20), true);
+        Add<ToggleObjectTrigger>(toggle);
+        RotatableGuiItem gauge = Add<RotatableGuiItem>(new GameObject("speedoGauge"));
+        gauge.speedoTexture = Art<Texture2D>("speedoDial");
+        gauge.texture = Art<Texture2D>("speedoNeedle");
+
+        GameObject mainCam = new GameObject("Main Camera");
+        mainCam.tag = "MainCamera";
+        Add<Camera>(mainCam);
+        CarCamera chase = Add<CarCamera>(mainCam);
+        Add<cameraFade>(mainCam).fadeTexture = Art<Texture2D>("black");
+        GameObject introCam = new GameObject("introCamera");
+        Add<Camera>(introCam);
+        Add<cameraFade>(introCam).fadeTexture = Art<Texture2D>("black");
+        Add<introCamera>(introCam);
+
+        GameObject results = new GameObject("resultsMenu");
+        resultsScreenMenuController resultsC = Add<resultsScreenMenuController>(results);
+        resultsC.menuBase = Menu(results);
+        resultsC.menuControls = Art<Texture>("menuControls");
+
+        GameObject uiGo = new GameObject("inGameUI");
+        inGameUI ui = Add<inGameUI>(uiGo);
+        ui.miniMap = new GameObject("miniMap");
+        ui.resultsMenu = results;
+        ui.theNeedle = new GameObject("needle");
+        ui.speedoCam = new GameObject("speedoCam");
+        ui.gSkin = Art<GUISkin>("hudSkin");
+        ui.bigSkin = Art<GUISkin>("bigSkin");
+        ui.bigMessageSkin = Art<GUISkin>("bigMessageSkin");
+        ui.resultsSkin = Art<GUISkin>("resultsSkin");
+        foreach (string n in new[] { "positionTitleTexture", "timeTitleTexture", "lapTitleTexture", "vignette", "wrongWay", "raceCompleteBG", "newCar", "newTrack" })
+            typeof(inGameUI).GetField(n).SetValue(ui, Art<Texture>(n));
+
+        gameController game = Add<gameController>(new GameObject("gameController"));
+        game.theCamScript = chase;
+        game.theCam = introCam;
+        game.gameUI = ui;
+        game._isNightLevel = night;
+        ui.gameControl = game;
+    }
+
+    static GameObject Car(int n)
+    {
+        GameObject car = new GameObject("car_" + n);
+        car.layer = 10;
+        Add<Rigidbody>(car);
+        BoxCollider body = Box(car, new Vector3(1.8f, 0.8f, 3.8f), false);
+        body.center = new Vector3(0, 0.8f, 0);
+        Add<AudioSource>(car);
+        main_car_controller c = Add<main_car_controller>(car);
+        c.car_body = Child(car, "car_body", 0, 0.8f, 0);
+        Add<Renderer>(c.car_body).material = Art<Material>("car_" + n);
+        c.car_wheel_FL_parent = Child(car, "car_wheel_FL_parent", -0.8f, 0, 1.3f).transform;
+        c.car_wheel_FR_parent = Child(car, "car_wheel_FR_parent", 0.8f, 0, 1.3f).transform;
+        c.car_wheel_FL = Child(c.car_wheel_FL_parent.gameObject, "car_wheel_FL");
+        c.car_wheel_FR = Child(c.car_wheel_FR_parent.gameObject, "car_wheel_FR");
+        c.car_wheel_BL = Child(car, "car_wheel_BL", -0.8f, 0, -1.3f);
+        c.car_wheel_BR = Child(car, "car_wheel_BR", 0.8f, 0, -1.3f);
+        c.rollCube = Child(car, "rollCube", 0, 0.5f, 0);
+        Add<Rigidbody>(c.rollCube);
+        c.screecher = Add<AudioSource>(Child(car, "screecher"));
+        c.blowoff = Add<AudioSource>(Child(car, "blowoff"));
+        c.gearChangeSound = Art<AudioClip>("gearChange");
+        c.headlampLightL = Child(car, "headlampLightL", -0.6f, 0.8f, 1.9f);
+        c.headlampLightR = Child(car, "headlampLightR", 0.6f, 0.8f, 1.9f);
+        c.respawnMaterial = Art<Material>("respawn");
+        c.myColliders = new Collider[] { body };
+        Child(car, "behindCarNode1", 0, 1f, -1f);
+        Child(car, "inCarNode", -0.4f, 1.4f, 0.2f);
+        return car;
+    }
+}
