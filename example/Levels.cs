@@ -7,8 +7,6 @@ using UnityEngine;
 public static class Levels
 {
     public static readonly string[] Names = { "menuJump", "oldfactory", "sandstormyroad", "forestroad_day", "oldfactory_night", "sandstormyroad_night", "forestroad_night", "foresthill_day" };
-    public const float TrackRadius = 50f;
-    public const int TrackNodes = 8;
 
     public static void Register()
     {
@@ -123,13 +121,13 @@ public static class Levels
         tracks.SetActiveRecursively(false);
     }
 
-    // Where node i of the round track lies: the loop runs anticlockwise seen from above, from the
-    // start line at the south of the circle.
-    public static Vector3 NodePosition(float i)
-    {
-        float a = (i + 0.5f) * 2f * (float)Math.PI / TrackNodes;
-        return new Vector3(TrackRadius * (float)Math.Sin(a), 0, -TrackRadius * (float)Math.Cos(a));
-    }
+    // The track is a small stadium run anticlockwise seen from above: north along the east
+    // straight, where the start line is, round the north bend, south along the west straight and
+    // round the south bend. The trucks come facing north, so the grid needs no turn.
+    public static readonly Vector3[] Nodes = {
+        new Vector3(30, 0, 20), new Vector3(21, 0, 61), new Vector3(-21, 0, 61), new Vector3(-30, 0, 20),
+        new Vector3(-30, 0, -20), new Vector3(-21, 0, -61), new Vector3(21, 0, -61), new Vector3(30, 0, -20) };
+    public static readonly Vector3 StartLine = new Vector3(30, 1, 0);
 
     static void Race(bool night)
     {
@@ -137,11 +135,10 @@ public static class Levels
         ground.layer = 8;
         Box(ground, new Vector3(400, 1, 400), false).center = new Vector3(0, -0.5f, 0);
         GameObject nodes = new GameObject("waypoints");
-        for (int i = 0; i < TrackNodes; i++) Child(nodes, "node" + i).transform.position = NodePosition(i);
-        GameObject line = Child(null, "startLineTrigger", 0, 1, -TrackRadius);
-        Box(line, new Vector3(2, 6, 40), true);
-        for (int i = 0; i < 6; i++)
-            Child(null, "start" + (i + 1), -12, 0, -TrackRadius + (i - 2.5f) * 4f).transform.rotation = Quaternion.Euler(0, 90, 0);
+        for (int i = 0; i < Nodes.Length; i++) Child(nodes, "node" + i).transform.position = Nodes[i];
+        GameObject line = Child(null, "startLineTrigger", StartLine.x, StartLine.y, StartLine.z);
+        Box(line, new Vector3(60, 6, 2), true);
+        for (int i = 0; i < 6; i++) Child(null, "start" + (i + 1), StartLine.x + (i - 2.5f) * 4f, 0, StartLine.z - 8);
         GameObject reset = Child(null, "resetCube", 0, -30, 0);
         Box(reset, new Vector3(2000, 10, 2000), false);
         Add<Renderer>(reset);
@@ -152,7 +149,7 @@ public static class Levels
         Add<radarFollow>(radar);
         Add<setGravity>(new GameObject("gravity")).gravityValue = new Vector3(0, -9.81f, 0);
         Add<setActiveStateDefault>(new GameObject("dayProps")).activeStateAtLoad = !night;
-        GameObject toggle = Child(null, "toggleSign", NodePosition(2).x, 1, NodePosition(2).z);
+        GameObject toggle = Child(null, "toggleSign", Nodes[2].x, 1, Nodes[2].z);
         Add<Renderer>(toggle);
         Box(toggle, new Vector3(20, 4, 20), true);
         Add<ToggleObjectTrigger>(toggle);
