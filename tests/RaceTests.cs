@@ -95,6 +95,11 @@ public class RaceTests : Play
         Assert.Equal(3, (int)Get(car, "gear"));
         Engine.SetAxis("Gear", -1);
         Engine.Step();
+        Assert.Equal(3, (int)Get(car, "gear"));
+        Engine.SetAxis("Gear", 0);
+        Engine.Step();
+        Engine.SetAxis("Gear", -1);
+        Wait(0.04f);
         Assert.Equal(2, (int)Get(car, "gear"));
         Wait(1);
         Assert.Equal(2, (int)Get(car, "gear"));
