@@ -56,8 +56,6 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public GameObject gameObject { get { return this; } }
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -163,7 +161,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return owner; } internal set { owner = value; } }
         public Transform transform { get { return owner.transform; } }
         public new string name { get { return owner.name; } set { owner.name = value; } }
-        public string tag { get { return owner.tag; } }
         public Rigidbody rigidbody { get { return owner.rigidbody; } }
         public Renderer renderer { get { return owner.renderer; } }
         public Camera camera { get { return owner.camera; } }

@@ -88,7 +88,6 @@ namespace UnityEngine
     public class Collision
     {
         public Vector3 relativeVelocity;
-        public Collider collider;
     }
 
     public static class Physics
@@ -170,7 +169,7 @@ namespace UnityEngine
                         if (!contacts.Contains(pair))
                         {
                             Rigidbody ob = other.attachedRigidbody;
-                            Collision col = new Collision { collider = other, relativeVelocity = before - (ob ? ob.velocity : Vector3.zero) };
+                            Collision col = new Collision { relativeVelocity = before - (ob ? ob.velocity : Vector3.zero) };
                             body.gameObject.SendMessage("OnCollisionEnter", col, SendMessageOptions.DontRequireReceiver);
                         }
                     }

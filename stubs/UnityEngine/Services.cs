@@ -83,10 +83,8 @@ namespace UnityEngine
     {
         float vol = 1f;
         public float pitch = 1f;
-        public AudioClip clip;
-        public bool isPlaying;
         public float volume { get { return vol; } set { vol = Mathf.Clamp01(value); } }
-        public void Play() { isPlaying = true; }
+        public void Play() { }
         public void PlayOneShot(AudioClip c) { }
     }
 
