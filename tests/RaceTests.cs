@@ -181,6 +181,25 @@ public class RaceTests : Play
     }
 
     [Fact]
+    public void LapTimerRunsResetsStopsAndFormats()
+    {
+        timer lap = Player(Race()).gameObject.GetComponent<timer>();
+        Wait(2);
+        Assert.Equal(2080, lap.GetTime());
+        Assert.Equal("0:02.080", lap.GetFormattedTime(3));
+        Assert.Equal("0:02.1", lap.GetFormattedTime(1));
+        lap.ResetTimer();
+        Wait(1);
+        Assert.Equal(1000, lap.GetTime());
+        lap.StopTimer();
+        Wait(1);
+        Assert.Equal("0:01.000", lap.GetFormattedTime(3));
+        lap.StartTimer();
+        Wait(65.24f);
+        Assert.Equal("1:05.240", lap.GetFormattedTime(3));
+    }
+
+    [Fact]
     public void RankingIsByLapThenNodeThenDistanceAndLapDone()
     {
         gameController game = Race();
