@@ -2,7 +2,6 @@
 // holds the scene, runs the frames and delivers messages, and lets the host (example/) register
 // levels and prefabs, set the input and read what a frame drew and the errors logged.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
