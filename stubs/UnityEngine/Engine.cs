@@ -148,19 +148,34 @@ namespace UnityEngine
             return t;
         }
 
+        static Dictionary<Tuple<Type, string>, MethodInfo[]> methods = new Dictionary<Tuple<Type, string>, MethodInfo[]>();
+
+        // The methods of that name that a script type declares, looked up once per type and name.
+        static MethodInfo[] Methods(Type type, string name)
+        {
+            Tuple<Type, string> key = Tuple.Create(type, name);
+            MethodInfo[] found;
+            if (!methods.TryGetValue(key, out found))
+            {
+                List<MethodInfo> list = new List<MethodInfo>();
+                for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                    list.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(m => m.Name == name));
+                methods[key] = found = list.ToArray();
+            }
+            return found;
+        }
+
         // Calls the named method of a behaviour, private ones too: the one that takes the value, or
         // else the parameterless one. An exception in it is logged as an error.
         internal static bool Call(Component target, string name, object value)
         {
             MethodInfo best = null;
-            for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (m.Name != name) continue;
-                    ParameterInfo[] ps = m.GetParameters();
-                    if (ps.Length == 1 && (value == null || ps[0].ParameterType.IsInstanceOfType(value))) { best = m; break; }
-                    if (ps.Length == 0 && best == null) best = m;
-                }
+            foreach (MethodInfo m in Methods(target.GetType(), name))
+            {
+                ParameterInfo[] ps = m.GetParameters();
+                if (ps.Length == 1 && (value == null || ps[0].ParameterType.IsInstanceOfType(value))) { best = m; break; }
+                if (ps.Length == 0 && best == null) best = m;
+            }
             if (best == null) return false;
             try { best.Invoke(target, best.GetParameters().Length == 1 ? new object[] { value } : null); }
             catch (TargetInvocationException e) { Debug.LogError(e.InnerException.GetType().Name + ": " + e.InnerException.Message + " in " + target.GetType().Name + "." + name + "\n" + e.InnerException.StackTrace); }
