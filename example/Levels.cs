@@ -37,11 +37,9 @@ public static class Levels
         return go;
     }
 
-    static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
-
     static BoxCollider Box(GameObject go, Vector3 size, bool trigger)
     {
-        BoxCollider box = Add<BoxCollider>(go);
+        BoxCollider box = go.AddComponent<BoxCollider>();
         box.size = size;
         box.isTrigger = trigger;
         return box;
@@ -50,22 +48,22 @@ public static class Levels
     static GameObject Music(string name)
     {
         GameObject go = new GameObject(name);
-        Add<AudioSource>(go);
-        Add<musicVol>(go);
+        go.AddComponent<AudioSource>();
+        go.AddComponent<musicVol>();
         return go;
     }
 
     static GameObject Sound(string name)
     {
         GameObject go = new GameObject(name);
-        Add<AudioSource>(go);
-        Add<soundVol>(go);
+        go.AddComponent<AudioSource>();
+        go.AddComponent<soundVol>();
         return go;
     }
 
     static mudMenu Menu(GameObject go)
     {
-        mudMenu menu = Add<mudMenu>(go);
+        mudMenu menu = go.AddComponent<mudMenu>();
         menu.gSkin = Art<GUISkin>("menuSkin");
         menu.menuMoveSound = Sound("menuMoveSound");
         menu.menuHitSound = Sound("menuHitSound");
@@ -78,7 +76,7 @@ public static class Levels
         GameObject music = Music("menuMusic");
 
         GameObject main = new GameObject("mainMenu");
-        mainMenuController mainC = Add<mainMenuController>(main);
+        mainMenuController mainC = main.AddComponent<mainMenuController>();
         mainC.menuBase = menu;
         mainC.credits = Child(main, "credits");
         mainC.controls = Child(main, "controls");
@@ -86,19 +84,19 @@ public static class Levels
         mainC.musicGO = music;
 
         GameObject cars = new GameObject("carSelect");
-        carSelectMenuController carC = Add<carSelectMenuController>(cars);
+        carSelectMenuController carC = cars.AddComponent<carSelectMenuController>();
         carC.menuBase = menu;
         carC.basePlace = Child(cars, "basePlace", 0, 0, 10);
         carC.lockedGraphic = Art<Texture2D>("lockedGraphic");
         carC.gSkin = Art<GUISkin>("menuSkin");
 
         GameObject loader = new GameObject("sceneLoader");
-        sceneLoader load = Add<sceneLoader>(loader);
-        load.progressText = Add<GUIText>(Child(loader, "progressText"));
+        sceneLoader load = loader.AddComponent<sceneLoader>();
+        load.progressText = Child(loader, "progressText").AddComponent<GUIText>();
         load.loadingScreen = Child(loader, "loadingScreen");
 
         GameObject tracks = new GameObject("trackSelect");
-        trackSelectMenuController trackC = Add<trackSelectMenuController>(tracks);
+        trackSelectMenuController trackC = tracks.AddComponent<trackSelectMenuController>();
         trackC.menuBase = menu;
         trackC.levelLoader = load;
         trackC.lockedGraphic = Art<Texture2D>("lockedGraphic");
@@ -111,7 +109,7 @@ public static class Levels
         trackC.silverCup = Art<Texture>("silverCup");
         trackC.bronzeCup = Art<Texture>("bronzeCup");
 
-        megaMenu mega = Add<megaMenu>(new GameObject("megaMenu"));
+        megaMenu mega = new GameObject("megaMenu").AddComponent<megaMenu>();
         mega.splashScreen = new GameObject("splashScreen");
         mega.menus = new[] { main, cars, tracks };
         mega.startMenu = 0;
@@ -141,39 +139,39 @@ public static class Levels
         for (int i = 0; i < 6; i++) Child(null, "start" + (i + 1), StartLine.x + (i - 2.5f) * 4f, 0, StartLine.z - 8);
         GameObject reset = Child(null, "resetCube", 0, -30, 0);
         Box(reset, new Vector3(2000, 10, 2000), false);
-        Add<Renderer>(reset);
-        Add<resetCube>(reset);
-        Add<Skidmarks>(new GameObject("Skidmarks"));
+        reset.AddComponent<Renderer>();
+        reset.AddComponent<resetCube>();
+        new GameObject("Skidmarks").AddComponent<Skidmarks>();
         GameObject radar = new GameObject("radar");
         radar.tag = "radar_parent";
-        Add<radarFollow>(radar);
-        Add<setGravity>(new GameObject("gravity")).gravityValue = new Vector3(0, -9.81f, 0);
-        Add<setActiveStateDefault>(new GameObject("dayProps")).activeStateAtLoad = !night;
+        radar.AddComponent<radarFollow>();
+        new GameObject("gravity").AddComponent<setGravity>().gravityValue = new Vector3(0, -9.81f, 0);
+        new GameObject("dayProps").AddComponent<setActiveStateDefault>().activeStateAtLoad = !night;
         GameObject toggle = Child(null, "toggleSign", Nodes[2].x, 1, Nodes[2].z);
-        Add<Renderer>(toggle);
+        toggle.AddComponent<Renderer>();
         Box(toggle, new Vector3(20, 4, 20), true);
-        Add<ToggleObjectTrigger>(toggle);
-        RotatableGuiItem gauge = Add<RotatableGuiItem>(new GameObject("speedoGauge"));
+        toggle.AddComponent<ToggleObjectTrigger>();
+        RotatableGuiItem gauge = new GameObject("speedoGauge").AddComponent<RotatableGuiItem>();
         gauge.speedoTexture = Art<Texture2D>("speedoDial");
         gauge.texture = Art<Texture2D>("speedoNeedle");
 
         GameObject mainCam = new GameObject("Main Camera");
         mainCam.tag = "MainCamera";
-        Add<Camera>(mainCam);
-        CarCamera chase = Add<CarCamera>(mainCam);
-        Add<cameraFade>(mainCam).fadeTexture = Art<Texture2D>("black");
+        mainCam.AddComponent<Camera>();
+        CarCamera chase = mainCam.AddComponent<CarCamera>();
+        mainCam.AddComponent<cameraFade>().fadeTexture = Art<Texture2D>("black");
         GameObject introCam = new GameObject("introCamera");
-        Add<Camera>(introCam);
-        Add<cameraFade>(introCam).fadeTexture = Art<Texture2D>("black");
-        Add<introCamera>(introCam);
+        introCam.AddComponent<Camera>();
+        introCam.AddComponent<cameraFade>().fadeTexture = Art<Texture2D>("black");
+        introCam.AddComponent<introCamera>();
 
         GameObject results = new GameObject("resultsMenu");
-        resultsScreenMenuController resultsC = Add<resultsScreenMenuController>(results);
+        resultsScreenMenuController resultsC = results.AddComponent<resultsScreenMenuController>();
         resultsC.menuBase = Menu(results);
         resultsC.menuControls = Art<Texture>("menuControls");
 
         GameObject uiGo = new GameObject("inGameUI");
-        inGameUI ui = Add<inGameUI>(uiGo);
+        inGameUI ui = uiGo.AddComponent<inGameUI>();
         ui.miniMap = new GameObject("miniMap");
         ui.resultsMenu = results;
         ui.theNeedle = new GameObject("needle");
@@ -185,7 +183,7 @@ public static class Levels
         foreach (string n in new[] { "positionTitleTexture", "timeTitleTexture", "lapTitleTexture", "vignette", "wrongWay", "raceCompleteBG", "newCar", "newTrack" })
             typeof(inGameUI).GetField(n).SetValue(ui, Art<Texture>(n));
 
-        gameController game = Add<gameController>(new GameObject("gameController"));
+        gameController game = new GameObject("gameController").AddComponent<gameController>();
         game.theCamScript = chase;
         game.theCam = introCam;
         game.gameUI = ui;
@@ -197,13 +195,13 @@ public static class Levels
     {
         GameObject car = new GameObject("car_" + n);
         car.layer = 10;
-        Add<Rigidbody>(car);
+        car.AddComponent<Rigidbody>();
         BoxCollider body = Box(car, new Vector3(1.8f, 0.8f, 3.8f), false);
         body.center = new Vector3(0, 0.8f, 0);
-        Add<AudioSource>(car);
-        main_car_controller c = Add<main_car_controller>(car);
+        car.AddComponent<AudioSource>();
+        main_car_controller c = car.AddComponent<main_car_controller>();
         c.car_body = Child(car, "car_body", 0, 0.8f, 0);
-        Add<Renderer>(c.car_body).material = Art<Material>("car_" + n);
+        c.car_body.AddComponent<Renderer>().material = Art<Material>("car_" + n);
         c.car_wheel_FL_parent = Child(car, "car_wheel_FL_parent", -0.8f, 0, 1.3f).transform;
         c.car_wheel_FR_parent = Child(car, "car_wheel_FR_parent", 0.8f, 0, 1.3f).transform;
         c.car_wheel_FL = Child(c.car_wheel_FL_parent.gameObject, "car_wheel_FL");
@@ -211,9 +209,9 @@ public static class Levels
         c.car_wheel_BL = Child(car, "car_wheel_BL", -0.8f, 0, -1.3f);
         c.car_wheel_BR = Child(car, "car_wheel_BR", 0.8f, 0, -1.3f);
         c.rollCube = Child(car, "rollCube", 0, 0.5f, 0);
-        Add<Rigidbody>(c.rollCube);
-        c.screecher = Add<AudioSource>(Child(car, "screecher"));
-        c.blowoff = Add<AudioSource>(Child(car, "blowoff"));
+        c.rollCube.AddComponent<Rigidbody>();
+        c.screecher = Child(car, "screecher").AddComponent<AudioSource>();
+        c.blowoff = Child(car, "blowoff").AddComponent<AudioSource>();
         c.gearChangeSound = Art<AudioClip>("gearChange");
         c.headlampLightL = Child(car, "headlampLightL", -0.6f, 0.8f, 1.9f);
         c.headlampLightR = Child(car, "headlampLightR", 0.6f, 0.8f, 1.9f);
