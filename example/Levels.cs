@@ -115,6 +115,7 @@ public static class Levels
         mega.startMenu = 0;
         mega.menuControls = Art<Texture>("menuControls");
         mega.mudMenuControl = menu;
+        main.SetActiveRecursively(false);
         cars.SetActiveRecursively(false);
         tracks.SetActiveRecursively(false);
     }

@@ -12,6 +12,8 @@ public class MenuTests : Play
         Engine.LoadLevel(0);
         Wait(3.9f);
         Assert.True(Find("splashScreen").active);
+        Assert.False(Find("mainMenu").active);
+        Assert.DoesNotContain("parrotLogo", Drawn());
         Assert.Null(Strip());
         Wait(0.2f);
         Assert.False(Find("splashScreen").active);
