@@ -1,5 +1,6 @@
-// Starts the game: registers the levels and prefabs, loads menuJump and runs frames on the
-// commands typed on standard input, one a line (see README.md).
+// Starts the game: registers the levels and prefabs, keeps the prefs in prefs.json in the folder
+// it is started from, loads menuJump and runs frames on the commands typed on standard input, one
+// a line (see README.md).
 using System;
 using System.Globalization;
 using UnityEngine;
@@ -9,6 +10,7 @@ public static class Program
     public static void Main()
     {
         Levels.Register();
+        Engine.KeepPrefs("prefs.json");
         Engine.LoadLevel(0);
         Engine.Step();
         string line;

@@ -60,6 +60,13 @@ namespace UnityEngine
             Input.heldBefore.Clear();
         }
 
+        // Keeps the prefs between starts in that file: read now, written on each change.
+        public static void KeepPrefs(string path)
+        {
+            PlayerPrefs.file = path;
+            PlayerPrefs.Load();
+        }
+
         public static void SetAxis(string name, float value) { Input.axes[name] = value; }
         public static void SetButton(string name, bool down) { if (down) Input.held.Add(name); else Input.held.Remove(name); }
         public static List<GUI.Draw> Draws { get { return GUI.draws; } }

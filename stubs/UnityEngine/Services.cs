@@ -2,6 +2,8 @@
 // (shared/engine.md, part Input, GUI, levels, settings). Art and sound are names only.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -94,13 +96,24 @@ namespace UnityEngine
         public float minEmission;
     }
 
+    // Kept in memory, and in the host's file when it names one (Engine.KeepPrefs), as JSON.
     public static class PlayerPrefs
     {
         internal static Dictionary<string, object> values = new Dictionary<string, object>();
+        internal static string file;
         public static int GetInt(string key) { object v; return values.TryGetValue(key, out v) && v is int ? (int)v : 0; }
-        public static void SetInt(string key, int value) { values[key] = value; }
+        public static void SetInt(string key, int value) { values[key] = value; Save(); }
         public static string GetString(string key) { object v; return values.TryGetValue(key, out v) && v is string ? (string)v : ""; }
-        public static void SetString(string key, string value) { values[key] = value; }
+        public static void SetString(string key, string value) { values[key] = value; Save(); }
+
+        internal static void Load()
+        {
+            if (!File.Exists(file)) return;
+            foreach (KeyValuePair<string, JsonElement> p in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(file)))
+                values[p.Key] = p.Value.ValueKind == JsonValueKind.Number ? (object)p.Value.GetInt32() : p.Value.GetString();
+        }
+
+        static void Save() { if (file != null) File.WriteAllText(file, JsonSerializer.Serialize(values)); }
     }
 
     public static class Application
