@@ -138,7 +138,7 @@ public class CarCamera : MonoBehaviour {
 				camNode = FindNode("behindCarNode1");
 				break;
 			case 2:
-				nodeObj = GameObject.Find("inCarNode");
+				nodeObj = FindNode("inCarNode").gameObject;
 				camNode = nodeObj.transform;
 				transform.position = camNode.position;
 				transform.rotation = camNode.rotation;

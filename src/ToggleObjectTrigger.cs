@@ -5,6 +5,8 @@ using UnityEngine;
 /// </summary>
 public class ToggleObjectTrigger : MonoBehaviour {
 
+	private int collidersInside;
+
 	void Awake () {
 
 		renderer.enabled = false;
@@ -13,13 +15,15 @@ public class ToggleObjectTrigger : MonoBehaviour {
 
 	void OnTriggerEnter () {
 
+		collidersInside++;
 		renderer.enabled = true;
 		
 	}
 
 	void OnTriggerExit () {
 
-		renderer.enabled = false;
+		collidersInside--;
+		renderer.enabled = collidersInside > 0;
 		
 	}
 }

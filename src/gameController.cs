@@ -194,6 +194,7 @@ public class gameController : MonoBehaviour
 				// Range(1,6) excludes 6, so opponents only use car_1 to car_5.
 				aPlayer = (GameObject)Instantiate(Resources.Load("cars/car_"+Random.Range(1,6)));
 					aPlayer.transform.position = startpoint[i].transform.position;
+				aPlayer.transform.rotation = startpoint[i].transform.rotation;
 				aPlayer.name = "player_"+i;
 				carControl = (main_car_controller)aPlayer.GetComponent("main_car_controller");
 				playerList.Add(carControl);

@@ -212,7 +212,7 @@ private Vector3 rotateAmount;
 private Vector3 rotateAmount2;
 private float fakeEngineRPM=0;
 private float lastCamTime;
-private float timeInTheLead;
+private float timeInTheLead = 999;
 
 // multiplayer stuff
 private string driverName = "ANON E. MOUSE";
@@ -1062,9 +1062,8 @@ private float calcEngine(){
 		return motor * maxTorque * torque * PSVehicleTORQUE;
 
  	} else {
-		// At or above maxRPM this returns maxRPM itself as the force, not a torque value, so the
-		// push does not scale with motor.
-		return maxRPM;
+		// At or above maxRPM the engine gives no force.
+		return 0;
  	}
 
 }
@@ -1619,7 +1618,7 @@ void OnCollisionEnter(Collision collision)
 		    fire.SetActiveRecursively(true);
 		    fire.transform.localPosition = new Vector3(-0.01040482f, 1.072301f, 1.775473f);
 		    fire.transform.parent = myTransform;
-		    onFire = false;
+		    onFire = true;
 		}
 	}
 	

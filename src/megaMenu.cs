@@ -43,6 +43,7 @@ public class megaMenu : MonoBehaviour
         }
         menus[startMenu].SetActiveRecursively(true);
         menus[startMenu].SendMessage("doInit");
+        currentMenu = startMenu;
     }
 
     /// <summary>

@@ -24,6 +24,15 @@ public class MenuTests : Play
         Assert.DoesNotContain("menuControls", Drawn());
         Assert.Null(Strip());
         Assert.False(Find("mainMenu").active);
+
+        Engine.Reset();
+        Engine.LoadLevel(0);
+        One<megaMenu>().startMenu = 1;
+        Wait(4.1f);
+        Press("Select");
+        Press("Select");
+        Assert.True(Find("trackSelect").active);
+        Assert.False(Find("carSelect").active);
     }
 
     [Fact]

@@ -14,8 +14,10 @@ public class RaceTests : Play
         PlayerPrefs.SetInt("selectedCarNum", 3);
         PlayerPrefs.SetInt("gearbox1", 0);
         Engine.LoadLevel(1);
+        for (int i = 1; i <= 6; i++) Find("start" + i).transform.rotation = Quaternion.Euler(0, 10, 0);
         Engine.Step();
         gameController game = One<gameController>();
+        Assert.All(Trucks(), c => Assert.Equal(10, c.transform.eulerAngles.y, 1));
         main_car_controller player = Player(game);
         Assert.Equal("car_3", player.name);
         Assert.Equal(Flat(Find("start5").transform.position), Flat(player.transform.position));
@@ -79,6 +81,12 @@ public class RaceTests : Play
         Engine.SetAxis("Vertical", -1);
         Wait(4);
         Assert.Equal(1, (int)Get(car, "gear"));
+        Engine.SetAxis("Vertical", 0);
+        car.rigidbody.velocity = car.transform.forward * 45;
+        Engine.Step();
+        float coasting = car.rigidbody.velocity.magnitude;
+        Wait(0.2f);
+        Assert.True(car.rigidbody.velocity.magnitude < coasting);
 
         Engine.Reset();
         car = Player(Race(1, 0));
@@ -304,6 +312,13 @@ public class RaceTests : Play
         Press("CameraSwitch");
         Assert.Null(cam.parent);
         Assert.Equal(0, (int)Get(game.theCamScript, "camType"));
+        main_car_controller rival = (main_car_controller)game.playerList[1];
+        game.theCamScript.setTarget(rival.transform);
+        Wait(0.5f);
+        Press("CameraSwitch");
+        Wait(0.5f);
+        Press("CameraSwitch");
+        Assert.Equal(rival.transform, cam.parent.parent);
     }
 
     [Fact]
