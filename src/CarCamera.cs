@@ -129,7 +129,6 @@ public class CarCamera : MonoBehaviour {
 		// The camera node is looked up again only after a switch or while none is set, not every
 		// step.
 		if ((switchCam == true) || (camNode == null)) {
-			GameObject nodeObj = target.gameObject;
 			switch (camType) {
 			case 0:
 				camNode = FindNode("behindCarNode1");
@@ -138,8 +137,7 @@ public class CarCamera : MonoBehaviour {
 				camNode = FindNode("behindCarNode1");
 				break;
 			case 2:
-				nodeObj = FindNode("inCarNode").gameObject;
-				camNode = nodeObj.transform;
+				camNode = FindNode("inCarNode");
 				transform.position = camNode.position;
 				transform.rotation = camNode.rotation;
 				transform.parent = camNode;
