@@ -538,10 +538,9 @@ private void updateSpeedo(){
 private void updateWheels()
 {
  
-	// 57.2957795 converts radians to degrees. The rear wheels stop spinning while the handbrake is
-	// held.
-	rotateAmount = Vector3.right * (relativeVelocity.z * 1.6f *  Time.deltaTime * 57.2957795f);
-	rotateAmount2 = Vector3.right * (engineRPM * Time.deltaTime * 57.2957795f);
+	// The rear wheels stop spinning while the handbrake is held.
+	rotateAmount = Vector3.right * (relativeVelocity.z * 1.6f *  Time.deltaTime * Mathf.Rad2Deg);
+	rotateAmount2 = Vector3.right * (engineRPM * Time.deltaTime * Mathf.Rad2Deg);
 	_wheel[0].wheelTransform.Rotate(rotateAmount);
 	_wheel[1].wheelTransform.Rotate(rotateAmount);
 
@@ -634,7 +633,7 @@ private void updateSFX(){
 		 // do the gear changing thing
 		if(clutch && readyToRace) {
 			thePitch = Mathf.Abs(fakeEngineRPM/maxRPM) * 1.8f+1;
-			fakeEngineRPM = fakeEngineRPM = fakeEngineRPM - (7000f * Time.deltaTime);
+			fakeEngineRPM = fakeEngineRPM - (7000f * Time.deltaTime);
 				
 		}
 	
@@ -1007,11 +1006,7 @@ private float calcEngine(){
 		   		engineRPM=minRPM;
 		}
 		
-	    if(engineRPM < maxRPM) {
-    		return 0;
-     	} else {
-    		return 0;
-     	}	
+		return 0;
 	
 	}
 
@@ -1086,7 +1081,7 @@ void Check_If_Car_Is_Flipped () {
 
 private void changeCam(){
 	if(null==theCam){
-		theCam = (GameObject)GameObject.Find("Main Camera");
+		theCam = GameObject.Find("Main Camera");
 	}
 	theCam.SendMessage("nextCamera",null,SendMessageOptions.DontRequireReceiver);
 }
@@ -1095,7 +1090,7 @@ private void changeCam(){
 private void doAfterGameCam(){
 
 	if(null==theCam){
-		theCam = (GameObject)GameObject.Find("Main Camera");
+		theCam = GameObject.Find("Main Camera");
 	}
 	
 	float aDist = Vector3.Distance(theCam.transform.position, myTransform.position);
@@ -1399,13 +1394,11 @@ private void updateAI() {
 
 
 private void slowVelocity(){ // AI SLOWING FUNCTION
-	Vector3 curVelo = myBody.velocity;
-	myBody.AddForce(-curVelo*10);
+	myBody.AddForce(-myBody.velocity*10);
 }
 
 private void slowVelocity(float anAmount){ // AI SLOWING FUNCTION
-	Vector3 curVelo = myBody.velocity;
-	myBody.AddForce(-curVelo*anAmount);
+	myBody.AddForce(-myBody.velocity*anAmount);
 }
 
 
@@ -1681,7 +1674,7 @@ public void OnTriggerEnter(Collider other) {
 				gameControl.raceComplete(driverName, false);
 				
 			if(null==theCam){
-				theCam = (GameObject)GameObject.Find("Main Camera");
+				theCam = GameObject.Find("Main Camera");
 			}
 				
 				theCam.AddComponent("AudioListener");
