@@ -34,7 +34,7 @@ public class CarCamera : MonoBehaviour {
 	float currentDistance;
 	float yAngle;
 	Vector3 newRot;
-	float tempVar;
+	float rollAngle;
 	
 	float camSwitchTime;
 	bool switchCam = false;
@@ -177,13 +177,13 @@ public class CarCamera : MonoBehaviour {
 			transform.Rotate(rotate);
 
 			newRot = transform.eulerAngles;
-			tempVar = myBody.angularVelocity.y * 5.0f;
+			rollAngle = myBody.angularVelocity.y * 5.0f;
 			
 			
 			
 			// Roll follows yaw rate times 5; at 14 or more in either direction the roll from the
 			// previous step is kept rather than tipping further.
-			if (Mathf.Abs(tempVar) < 70.0f) newRot.z = tempVar; 
+			if (Mathf.Abs(rollAngle) < 70.0f) newRot.z = rollAngle; 
 			transform.eulerAngles = newRot;
 			transform.Rotate(new Vector3(1.0f, 0f, 0.0f));
 			
@@ -207,8 +207,8 @@ public class CarCamera : MonoBehaviour {
 			transform.Rotate(new Vector3(-20f, 0f, 0.0f));
 			newRot = transform.eulerAngles;
 			
-			tempVar = myBody.angularVelocity.y * 5.0f;
-			if (Mathf.Abs(tempVar) < 70.0f) newRot.z = tempVar; 
+			rollAngle = myBody.angularVelocity.y * 5.0f;
+			if (Mathf.Abs(rollAngle) < 70.0f) newRot.z = rollAngle; 
 			transform.eulerAngles = newRot;
 						break;
 		

@@ -178,12 +178,12 @@ public class carSelectMenuController : MonoBehaviour
 		currentLocked = checkLock(theItem);
 	}
 
-	private bool checkLock (int aTrack)
+	private bool checkLock (int aCar)
 	{
 		if (doneCarSelect) {
 			return false;
 		}
-		if(PlayerPrefs.GetInt("carLock"+aTrack) > 0)
+		if(PlayerPrefs.GetInt("carLock"+aCar) > 0)
 		{
 			return false;
 		}

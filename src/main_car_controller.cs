@@ -195,7 +195,7 @@ private bool goingWrongWay = false;
 private bool oldWrong = false;
 public Collider[] myColliders;
 private string theTexture;
-private Renderer aShader;
+private Renderer bodyRenderer;
 private float tempVol;
 private bool particlesAlwaysOn = false;
 private int thisTrack;
@@ -283,8 +283,8 @@ private int tempTime;
 		
 	}
 	
-	aShader = car_body.renderer;
-	regularMaterial = aShader.renderer.material;
+	bodyRenderer = car_body.renderer;
+	regularMaterial = bodyRenderer.material;
 	setupParticles();
 
 	screecher.audio.Play();
@@ -506,8 +506,8 @@ public void setAIControl(bool isAI){
 }
 
 
-public void setTransmission(bool tranny){
-	automaticGearbox = tranny;
+public void setTransmission(bool isAutomatic){
+	automaticGearbox = isAutomatic;
 }
 
 
