@@ -18,7 +18,6 @@ public class gameController : MonoBehaviour
 	private main_car_controller car2;
 	private GameObject[] startpoint;
 	private int playerStartPoint;
-	private GameObject aG;
 	public inGameUI gameUI;
 	private string timeString;
 	private int localPlayerRacePosition;
@@ -59,8 +58,8 @@ public class gameController : MonoBehaviour
 		return suspensionForce;
 	}
 	
-	public void setWrongWay(bool isWong) {
-		gameUI.setWrongWay(isWong);
+	public void setWrongWay(bool isWrong) {
+		gameUI.setWrongWay(isWrong);
 	}
 	
 	public void updateTimeString(string theTime) {
@@ -93,7 +92,6 @@ public class gameController : MonoBehaviour
 		playerNames[9] = "Lou Sir";
 		playerNames[10] = "Jimbo Block";
 		string tempS = string.Empty;
-		string tempS2 = string.Empty;
 		int s1 = 0;
 		int s2 = 0;
 		// Shuffles with random swaps; Range(0,10) never picks index 10, so the last name always
@@ -129,18 +127,12 @@ public class gameController : MonoBehaviour
 		//-------MAKE SURE START PLACES ARE ON TERRAIN -------
 		
 		startpoint = new GameObject[6];
-		aG = GameObject.Find("start1");
-		startpoint[0] = aG;
-		aG = GameObject.Find("start2");
-		startpoint[1] = aG;
-		aG = GameObject.Find("start3");
-		startpoint[2] = aG;
-		aG = GameObject.Find("start4");
-		startpoint[3] = aG;
-		aG = GameObject.Find("start5");
-		startpoint[4] = aG;
-		aG = GameObject.Find("start6");
-		startpoint[5] = aG;
+		startpoint[0] = GameObject.Find("start1");
+		startpoint[1] = GameObject.Find("start2");
+		startpoint[2] = GameObject.Find("start3");
+		startpoint[3] = GameObject.Find("start4");
+		startpoint[4] = GameObject.Find("start5");
+		startpoint[5] = GameObject.Find("start6");
 		
 		// The player always takes startpoint[4] ("start5"); the opponent loop skips this index so
 		// no two cars share a slot.
@@ -332,7 +324,7 @@ public class gameController : MonoBehaviour
 		Invoke("showThree", 2);
 		theCam.transform.position = thePlayer.transform.position + (thePlayer.transform.forward * 4) + (thePlayer.transform.right * 4) + new Vector3(1,5,0);
 		theCam.transform.LookAt(thePlayer.transform.position);
-		targPos = thePlayer.transform.position + (thePlayer.transform.forward * 4) + (thePlayer.transform.right * 1) + new Vector3(1,1,0);;
+		targPos = thePlayer.transform.position + (thePlayer.transform.forward * 4) + (thePlayer.transform.right * 1) + new Vector3(1,1,0);
 		theCam.SendMessage("setTargetPos", targPos);
 		gameUI.showMessage("3");
 		theCam.SendMessage("fadeIn");
@@ -343,7 +335,7 @@ public class gameController : MonoBehaviour
 		Invoke("showTwo", 2);
 		theCam.transform.position = thePlayer.transform.position + (thePlayer.transform.forward * -4) + (thePlayer.transform.right * 4) + new Vector3(1,2,0);
 		theCam.transform.LookAt(thePlayer.transform.position);
-		targPos = thePlayer.transform.position + (thePlayer.transform.forward * 4) + (thePlayer.transform.right * 4) + new Vector3(1,2,0);;
+		targPos = thePlayer.transform.position + (thePlayer.transform.forward * 4) + (thePlayer.transform.right * 4) + new Vector3(1,2,0);
 		theCam.SendMessage("setTargetPos", targPos);
 		gameUI.showMessage("2");
 		theCam.SendMessage("fadeIn");
@@ -355,7 +347,7 @@ public class gameController : MonoBehaviour
 		gameUI.showMessage("1");
 		theCam.transform.position = thePlayer.transform.position + new Vector3(5,3,5);
 		theCam.transform.LookAt(thePlayer.transform.position);
-		targPos = thePlayer.transform.position + (thePlayer.transform.forward * 4) + (thePlayer.transform.right * 2) + new Vector3(1,1,0);;
+		targPos = thePlayer.transform.position + (thePlayer.transform.forward * 4) + (thePlayer.transform.right * 2) + new Vector3(1,1,0);
 		theCam.SendMessage("setTargetPos", targPos);
 		theCam.SendMessage("fadeIn");
 	}
